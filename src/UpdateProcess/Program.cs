@@ -24,7 +24,14 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 			
 			if (Settings.IsDebug)
 			{
-				Debugger.Launch();
+				try
+				{
+					Debugger.Launch();
+				}
+				catch (NotImplementedException)
+				{
+					// Mono has no debugger to launch; the window still shows the run.
+				}
 			}
 			
 			Application.EnableVisualStyles();

@@ -6,6 +6,16 @@ using System.Xml;
 namespace Jaltavia.EditVoicepack.Utilities
 {
 	/// <summary>
+	/// Receives each whole document that arrives, Close excepted.
+	/// </summary>
+	internal delegate void AsyncXmlReceivedDelegate(XmlDocument document);
+
+	/// <summary>
+	/// Receives a failure of reading, or of a send that does not ignore its exceptions.
+	/// </summary>
+	internal delegate void AsyncXmlErrorDelegate(Exception exception);
+
+	/// <summary>
 	/// Frames each XML document as the ASCII header, a 4-byte little-endian length, then the
 	/// document bytes; reading runs as a chain of asynchronous reads.
 	/// </summary>
