@@ -65,9 +65,11 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 				{
 					try
 					{
-						xmlExchange.XmlReceived += XmlReceivedHandler;
-
+						// Assigned before the handler is attached, so a Cancel that arrives at once
+						// reaches the factory.
 						factory = new DomainModel.ThirdPartyInstaller.InstallerFactory();
+
+						xmlExchange.XmlReceived += XmlReceivedHandler;
 
 						factory.PropertyChanged += delegate(Object s, PropertyChangedEventArgs e)
 							{

@@ -154,7 +154,8 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 		}
 
 		/// <summary>
-		/// Logs, then closes the form so the process does not stay alive hidden after a crash.
+		/// Logs, then closes the form on its own thread so the process does not stay alive hidden
+		/// after a crash.
 		/// </summary>
 		private static void UnhandledExceptionLogger(object sender, UnhandledExceptionEventArgs e)
 		{
@@ -162,7 +163,14 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 
 			if (mainForm != null)
 			{
-				mainForm.Close();
+				if (mainForm.InvokeRequired)
+				{
+					mainForm.Invoke(new MethodInvoker(mainForm.Close));
+				}
+				else
+				{
+					mainForm.Close();
+				}
 			}
 		}
 
@@ -197,15 +205,19 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 			{
 				// Ignore in this place - there isn't anything to do now.
 			}
+			catch (UnauthorizedAccessException)
+			{
+				// The same when the log folder may not be written.
+			}
 		}
 
 		/// <summary>
-		/// Yields each line of the exception text, then each inner exception indented by four more
-		/// spaces per level.
+		/// Yields each line of the exception's type, message and stack trace, then each inner
+		/// exception indented by four more spaces per level.
 		/// </summary>
 		private static IEnumerable<String> ExceptionLines(Exception ex)
 		{
-			String[] lines = Regex.Split(ex.ToString(), "(?:\\r\\n)|\\r|\\n");
+			String[] lines = Regex.Split(ex.GetType().FullName + ": " + ex.Message + Environment.NewLine + ex.StackTrace, "(?:\\r\\n)|\\r|\\n");
 
 			for (int i = 0; i < lines.Length; i++)
 			{
