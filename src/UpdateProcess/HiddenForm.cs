@@ -61,7 +61,7 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 				NamedPipe pipe = new NamedPipe(Settings.PipeName, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
 				// The field is assigned inside the using so SendPropertyChangedXml can reach the
 				// exchange while the factory is running.
-				using (AsyncXmlExchange xml = xmlExchange = new AsyncXmlExchange(pipe))
+				using (xmlExchange = new AsyncXmlExchange(pipe))
 				{
 					try
 					{
@@ -128,10 +128,6 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 				if (!closeCommandEnqueued)
 					throw;
 			}
-			catch
-			{
-				throw;
-			}
 
 			// Read by the timer on the UI thread, which closes the form; this thread must not
 			// touch the form itself.
@@ -159,8 +155,7 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 
 				if (e is DataModel.ScanFlightSimulatorInstallationException)
 				{
-					string text = ((DataModel.ScanFlightSimulatorInstallationException)e).Log;
-					stacktraceNode.InnerText += Environment.NewLine + text;
+					stacktraceNode.InnerText += Environment.NewLine + ((DataModel.ScanFlightSimulatorInstallationException)e).Log;
 				}
 			}
 
@@ -214,8 +209,7 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 			{
 				// Values are written with the invariant culture, so they are parsed with it too;
 				// the progress bar needs a value from 0 to 100.
-				int percentage = int.Parse(propertyValue, System.Globalization.CultureInfo.InvariantCulture);
-				progressBar.Value = percentage;
+				progressBar.Value = int.Parse(propertyValue, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			else
 			{
