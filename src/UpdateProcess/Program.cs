@@ -85,7 +85,7 @@ namespace Jaltavia.EditVoicepack.UpdateProcess
 							Settings.IsDebug = value.ToLowerInvariant() == "true";
 							break;
 						case "acceleration":
-							Settings.Acceleration = int.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+							Settings.Acceleration = int.Parse(value, CultureInfo.InvariantCulture);
 							break;
 						case "updateairlinescfg":
 							Settings.UpdateAirlinesCfg = value.ToLowerInvariant() == "true";
